@@ -85,7 +85,7 @@ namespace DiaryGaller
             public string Name;
         }
 
-        private const string dataDir = "MyDiary";
+        private const string dataDir = "\\My Documents\\MyDiary";
         public struct RAPIINIT
         {
             public Int32 cbsize;
@@ -151,7 +151,8 @@ namespace DiaryGaller
                 }
                 return;
             }
-            Bitmap bmp = new System.Drawing.Bitmap(jpgUrl);
+            // GDI+ opens the file itself, so the path takes this system's separator.
+            Bitmap bmp = new System.Drawing.Bitmap(jpgUrl.Replace('\\', Path.DirectorySeparatorChar));
             picture.Image = bmp;
         }
 
@@ -363,6 +364,8 @@ namespace DiaryGaller
         }
         private void Form1_Load(object sender, EventArgs e)
         {
+            Directory.CreateDirectory(dataDir + "\\text");
+            Directory.CreateDirectory(dataDir + "\\image");
             LoadFile();
             ReloadList();
         }
@@ -375,6 +378,8 @@ namespace DiaryGaller
 
             DirectoryInfo directory = new DirectoryInfo(dataDir + "\\text");
             FileInfo[] files = directory.GetFiles();
+            // Not every system returns the names sorted; the list shows the oldest entry first.
+            Array.Sort(files, delegate(FileInfo a, FileInfo b) { return a.Name.CompareTo(b.Name); });
 
             foreach (FileInfo file in files)
             {
@@ -463,6 +468,8 @@ namespace DiaryGaller
             if (textContent.Text.Trim() == "" && textTitle.Text.Trim() == "" && File.Exists(url))
             {
                 File.Delete(url);
+                // The list and fileTime must lose the entry too, or sync would copy a missing file.
+                ReloadList();
                 return;
             }
             // Nothing is written before the first load or when no text changed.

@@ -1,0 +1,96 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives the program's forms from a test as a user would, through their own controls and handlers.</summary>
+static class UI
+{
+    public const string Diary = "/My Documents/MyDiary";
+    public static readonly Encoding SJis = Encoding.GetEncoding("Shift-JIS");
+
+    public static T Get<T>(object o, string field)
+    {
+        Type t = o as Type ?? o.GetType();
+        return (T)t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(o is Type ? null : o);
+    }
+
+    public static object Call(object o, string method, params object[] args)
+    {
+        return o.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+    }
+
+    /// <summary>
+    /// Runs start on this thread; while it runs (and after it returns) the steps run one after the
+    /// other on timer ticks, so they reach modal dialogs and loops that start opens. A step that
+    /// returns false is tried again at the next tick.
+    /// </summary>
+    public static void Drive(Action start, params Func<bool>[] steps)
+    {
+        int next = 0;
+        DateTime end = DateTime.Now.AddSeconds(60);
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += delegate
+        {
+            if (DateTime.Now > end)
+            {
+                timer.Stop();
+                foreach (Form f in new ArrayList(Application.OpenForms)) if (f.Modal) f.Close();
+            }
+            if (next >= steps.Length) return;
+            int i = next++;
+            if (!steps[i]()) next = i;
+        };
+        timer.Start();
+        try
+        {
+            start();
+            while (next < steps.Length && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
+        }
+        finally { timer.Dispose(); }
+        Assert.True(next == steps.Length, "step " + next + " did not finish");
+    }
+
+    /// <summary>A step that answers the open message box and adds its text to seen.</summary>
+    public static Func<bool> Answer(List<string> seen, DialogResult result = DialogResult.OK)
+    {
+        return delegate
+        {
+            foreach (Form f in new ArrayList(Application.OpenForms))
+            {
+                if (f.GetType().Name != "MessageBoxForm") continue;
+                seen.Add(Get<string>(f, "msgbox_text"));
+                f.DialogResult = result;
+                return true;
+            }
+            return false;
+        };
+    }
+
+    public static void WriteEntry(string date, string title, string body)
+    {
+        Directory.CreateDirectory(Diary + "/text");
+        File.WriteAllText(Diary + "/text/" + date + ".txt", title + "\r\n\r\n" + body + "\r\n", SJis);
+    }
+
+    public static string[] ReadEntry(string date)
+    {
+        return File.ReadAllLines(Diary + "/text/" + date + ".txt", SJis);
+    }
+
+    public static void Remove(params string[] dates)
+    {
+        foreach (string d in dates)
+        {
+            File.Delete(Diary + "/text/" + d + ".txt");
+            File.Delete(Diary + "/image/" + d + ".jpg");
+        }
+    }
+}
