@@ -494,6 +494,15 @@ namespace DiaryGaller
             changeFlag = true;
         }
 
+        /// <summary>
+        /// Moves the window to the day of an entry's date stem (yyyy年MM月dd日); ValueChanged saves
+        /// and loads as usual.
+        /// </summary>
+        public void SetDate(string date)
+        {
+            dateTimePicker.Value = DateTime.Parse(date);
+        }
+
         private void buttonRightLow_Click(object sender, EventArgs e)
         {
             // Moves exactly one day even when that day has no entry yet.

@@ -14,14 +14,14 @@ namespace Meshes
     {
         public static String GetFullPath(String fileName)
         {
-            // CodeBase names the program file itself, so its directory is the folder that holds
+            // Location names the program file itself, so its directory is the folder that holds
             // the program.
             Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
-            String path = asm.GetName().CodeBase;
+            String path = asm.Location;
             String dir = Path.GetDirectoryName(path);
-            // Going through Uri and LocalPath turns the combined string into a plain file path.
-            Uri uri = new Uri(Path.Combine(dir, fileName));
-            return uri.LocalPath;
+            // A rooted name (\My Documents\...) stays as it is; the path takes this system's
+            // separator.
+            return Path.Combine(dir, fileName.Replace('\\', Path.DirectorySeparatorChar));
         }
         //文字分割用関数
         public static string[] DSplit(string org, string sp)  // 文字配列

@@ -9,6 +9,8 @@ using System.Xml.Serialization;
 using Microsoft.WindowsMobile.DirectX;
 using Microsoft.WindowsMobile.DirectX.Direct3D;
 using Microsoft.WindowsCE.Forms;
+using DiaryGaller;
+using Font = System.Drawing.Font;
 
 namespace Meshes
 {
