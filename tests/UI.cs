@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -30,31 +31,46 @@ static class UI
     /// <summary>
     /// Runs start on this thread; while it runs (and after it returns) the steps run one after the
     /// other on timer ticks, so they reach modal dialogs and loops that start opens. A step that
-    /// returns false is tried again at the next tick.
+    /// returns false is tried again at the next tick. A step that fails, or a minute gone, closes
+    /// every window so that start returns, and fails the test.
     /// </summary>
     public static void Drive(Action start, params Func<bool>[] steps)
     {
         int next = 0;
+        Exception failure = null;
         DateTime end = DateTime.Now.AddSeconds(60);
+        bool posted = false;
+        // A step runs from the message queue, not inside the tick: a timer does not tick again
+        // while its own handler is in a dialog that the step opened.
+        Control queue = new Control();
+        IntPtr handle = queue.Handle;
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += delegate
         {
-            if (DateTime.Now > end)
+            if (failure == null && DateTime.Now > end) failure = new TimeoutException("step " + next + " did not finish");
+            if (failure != null)
             {
-                timer.Stop();
-                foreach (Form f in new ArrayList(Application.OpenForms)) if (f.Modal) f.Close();
+                foreach (Form f in new ArrayList(Application.OpenForms)) f.Close();
+                return;
             }
-            if (next >= steps.Length) return;
+            if (posted || next >= steps.Length) return;
             int i = next++;
-            if (!steps[i]()) next = i;
+            posted = true;
+            queue.BeginInvoke((MethodInvoker)delegate
+            {
+                posted = false;
+                try { if (!steps[i]()) next = i; }
+                catch (Exception e) { failure = e; }
+            });
         };
         timer.Start();
         try
         {
             start();
-            while (next < steps.Length && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
+            while ((next < steps.Length || posted) && failure == null && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
         }
-        finally { timer.Dispose(); }
+        finally { timer.Dispose(); queue.Dispose(); }
+        if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
         Assert.True(next == steps.Length, "step " + next + " did not finish");
     }
 

@@ -291,6 +291,8 @@ namespace Meshes
 			a=0;
 			DirectoryInfo pdi=new DirectoryInfo(dataDir+"\\text");
 			FileInfo[] di=pdi.GetFiles();
+			// Not every system returns the names sorted; sorted, the last is the newest.
+			Array.Sort(di, delegate(FileInfo x, FileInfo y) { return x.Name.CompareTo(y.Name); });
 			//逆順にする(降順にする)
 			for(int j=di.Length-1; j>=0; j--){
 				fi = di[j];		
@@ -321,10 +323,12 @@ namespace Meshes
 				}
 				i++;
 			}
-			// i counts every file walked, but the loop breaks once 20 slots fill, so for a full
-			// page i stops at page*20-1 and the result is page+1 no matter how many files remain;
-			// e.g. page 1 with 50 files gives 0/20+1... i=19, 19/20+1 = 1.
-			totalPage=i/(int)MaxMap.Count+1;
+			// Slots that this page leaves over are emptied, so they no longer show the page before.
+			for(;a<(int)MaxMap.Count;a++){
+				map[a].Date="";
+			}
+			// The number of pages that all the files fill; e.g. 50 files give 49/20+1 = 3.
+			totalPage=(di.Length-1)/(int)MaxMap.Count+1;
 
 		}
 		/// <summary>
@@ -542,7 +546,11 @@ namespace Meshes
 				if(keyg!=null){
 					//決定キーで詳細表示
 					if(keyg.KeyCode==Keys.Return){
+						// The key comes up in the window that ItemView opens, not here, so it is let
+						// go first; otherwise the window would open again at every frame.
+						keyg=null;
 						ItemView();
+						return;
 					}
 					//カーソルキーで本体を操作
 					switch(keyg.KeyData){
@@ -654,11 +662,13 @@ namespace Meshes
 					break;
 				}
 			}
-			// The page walls act as buttons only offline; a hit reloads the page list from files.
+			// The page walls act as buttons only offline; a hit turns the page and reloads it from
+			// files: 前へ (wall 0) to older entries, 次へ (wall 1) to newer, page 1 the newest.
 			if(!netFlag){
 				for(int j=0;j<objCount;j++){
 					rect=new Rectangle(wall[j].dispX-64-16+8,wall[j].dispY-16+8,32,32);
 					if(rect.Contains(e.X, e.Y)){
+						page=Math.Max(1,Math.Min(totalPage,page+(j==0?1:-1)));
 						ReadDiary();
 						break;
 					}
@@ -668,7 +678,10 @@ namespace Meshes
 		}
 		protected override void OnMouseMove(MouseEventArgs e) 
 		{
-			mouse=e;
+			// A pen moves only while it touches the screen; a mouse also moves with no button down.
+			if(e.Button!=MouseButtons.None){
+				mouse=e;
+			}
 		}
 		protected override void OnMouseUp(MouseEventArgs e) 
 		{
