@@ -61,27 +61,20 @@ namespace DiaryGaller
         short OPEN_EXISTING = 3;
 
         /// <summary>
-        /// Explicit offsets follow the native CE_FIND_DATA layout. Each FILETIME takes 8 bytes, and
-        /// Name is a fixed buffer of 260 characters.
+        /// Packed to 4 bytes, the fields take the native CE_FIND_DATA offsets (0, 4, 12, 20, 28,
+        /// 32, 36, 40): each FILETIME takes 8 bytes, and Name is a fixed buffer of 260 characters.
+        /// (Mono gives a broken Name back through an explicit layout.)
         /// </summary>
-        [StructLayout(LayoutKind.Explicit, CharSet = CharSet.Unicode)]
+        [StructLayout(LayoutKind.Sequential, Pack = 4, CharSet = CharSet.Unicode)]
         public struct CE_FIND_DATA {
-            [FieldOffset(0)]
             public UInt32 dwFileAttributes;
-            [FieldOffset(4)]
             public FILETIME ftCreationTime;
-            [FieldOffset(12)]
             public FILETIME ftLastAccessTime;
-            [FieldOffset(20)]
             public FILETIME ftLastWriteTime;
-            [FieldOffset(28)]
             public UInt32 nFileSizeHigh;
-            [FieldOffset(32)]
             public UInt32 nFileSizeLow;
-            [FieldOffset(36)]
             public UInt32 dwOID;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
-            [FieldOffset(40)]
             public string Name;
         }
 
