@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 using DiaryGaller;
@@ -123,8 +122,7 @@ public class DiaryWindowTests
     public void DaysPhotoShowsBesideTheEntry()
     {
         UI.WriteEntry("1999年04月01日", "写真", "a");
-        System.IO.Directory.CreateDirectory(UI.Diary + "/image");
-        using (Bitmap photo = new Bitmap(8, 6)) photo.Save(UI.Diary + "/image/1999年04月01日.jpg", ImageFormat.Jpeg);
+        UI.WritePhoto("1999年04月01日", 8, 6);
         try
         {
             using (Form1 f = new Form1())

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -20,13 +19,6 @@ public class GalleryTests
         return Application.OpenForms.OfType<Meshes.Meshes>().FirstOrDefault(m => m.Created && UI.Get<ClassMap[]>(m, "map") != null);
     }
 
-    /// <summary>A pen tap at the point where the gallery drew a marker (its hit box is centred there).</summary>
-    public static void Tap(Form gallery, int x, int y)
-    {
-        UI.Call(gallery, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
-        UI.Call(gallery, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
-    }
-
     static Bitmap Photo(ClassMap slot)
     {
         return UI.Get<Bitmap>(UI.Get<object>(slot, "meshObjTextures"), "Picture");
@@ -36,11 +28,8 @@ public class GalleryTests
     public void GalleryShowsNewestPagesSelectsAndOpensTheEntry()
     {
         for (int i = 1; i <= 25; i++) UI.WriteEntry(Day(i), "日記" + i, "本文" + i);
-        using (Bitmap photo = new Bitmap(8, 6)) photo.Save(UI.Diary + "/image/" + Day(25) + ".jpg", ImageFormat.Jpeg);
-        InitialData idata = InitialData.LoadInitialData();
-        idata.helpGaller = false;
-        InitialData.SaveInitialData(idata);
-        int files = Directory.GetFiles(UI.Diary + "/text").Length;
+        UI.WritePhoto(Day(25), 8, 6);
+        int files = 0;
         List<string> seen = new List<string>();
         Meshes.Meshes m = null;
         ClassMap[] map = null;
@@ -49,6 +38,10 @@ public class GalleryTests
         {
             using (Form3 f = Start())
             {
+                InitialData idata = InitialData.LoadInitialData();
+                idata.helpGaller = false;
+                InitialData.SaveInitialData(idata);
+                files = Directory.GetFiles(UI.Diary + "/text").Length;
                 UI.Drive(() => UI.Get<Button>(f, "buttonStart").PerformClick(),
                     () => (m = Gallery()) != null,
                     UI.Answer(seen),
@@ -62,7 +55,7 @@ public class GalleryTests
                         Assert.Equal(1, UI.Get<int>(m, "page"));
                         Assert.Equal((files + 19) / 20, UI.Get<int>(m, "totalPage"));
                         ClassMap slot = map.First(s => s.dispX - 64 > 0 && s.dispX < m.ClientSize.Width && s.dispY > 0 && s.dispY < m.ClientSize.Height);
-                        Tap(m, slot.dispX - 64, slot.dispY);
+                        UI.Tap(m, slot.dispX - 64, slot.dispY);
                         Assert.Same(slot, UI.Get<ClassMap>(m, "selectMap"));
                         // 詳細表示 by the Enter key (the menu item calls the same ItemView).
                         UI.Call(m, "OnKeyDown", new KeyEventArgs(Keys.Return));
@@ -89,11 +82,11 @@ public class GalleryTests
                     delegate
                     {
                         ClassWall[] wall = UI.Get<ClassWall[]>(m, "wall");
-                        Tap(m, wall[0].dispX - 64, wall[0].dispY);
+                        UI.Tap(m, wall[0].dispX - 64, wall[0].dispY);
                         Assert.Equal(2, UI.Get<int>(m, "page"));
                         Assert.Equal(Enumerable.Range(1, 5).Reverse().Select(Day), map.Take(5).Select(s => s.Date));
                         if (files < 40) Assert.Equal("", map[files - 20].Date);
-                        Tap(m, wall[1].dispX - 64, wall[1].dispY);
+                        UI.Tap(m, wall[1].dispX - 64, wall[1].dispY);
                         Assert.Equal(1, UI.Get<int>(m, "page"));
                         Assert.Equal(Day(25), map[0].Date);
                         UI.Get<MenuItem>(m, "menuItemClose").PerformClick();
@@ -110,12 +103,13 @@ public class GalleryTests
     [Fact]
     public void GalleryRefusesWithoutWallPicturesOrWhenTurned()
     {
-        string before = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
+        string before = null;
         List<string> seen = new List<string>();
         try
         {
             using (Form3 f = Start())
             {
+                before = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
                 SystemSettings.ScreenOrientation = ScreenOrientation.Angle90;
                 UI.Drive(() => UI.Get<Button>(f, "buttonStart").PerformClick(), UI.Answer(seen));
                 SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
@@ -128,7 +122,7 @@ public class GalleryTests
         finally
         {
             SystemSettings.ScreenOrientation = ScreenOrientation.Angle0;
-            File.WriteAllText(ClassTool.GetFullPath("data\\user.xml"), before);
+            if (before != null) File.WriteAllText(ClassTool.GetFullPath("data\\user.xml"), before);
         }
         Assert.Equal(new[] { "ギャラリーは回転時は使用できません", "ファイルが見つかりません。\nオプションを設定し直して下さい" }, seen);
     }

@@ -18,7 +18,7 @@ public class NetGalleryTests : IDisposable
     static readonly string[] Titles = { "春の日", "夏の海", "秋の山" };
     readonly string site = Path.Combine(Path.GetTempPath(), "site-" + Guid.NewGuid().ToString("N"));
     readonly string kept = UI.Diary + "/data/netdata.txt";
-    readonly string settings = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
+    readonly string settings;
     readonly List<byte[]> photos = new List<byte[]>();
     readonly string log;
     readonly int port;
@@ -26,6 +26,9 @@ public class NetGalleryTests : IDisposable
 
     public NetGalleryTests()
     {
+        // The first start writes the settings that the gallery needs.
+        TitleScreenTests.Start().Dispose();
+        settings = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
         List<string> lines = new List<string>();
         for (int i = 0; i < 3; i++)
         {
@@ -107,7 +110,7 @@ public class NetGalleryTests : IDisposable
         string page = ClassTool.GetFullPath("data\\view.html");
         NetGallery(new List<string>(), true, (m, map) =>
         {
-            GalleryTests.Tap(m, map[1].dispX - 64, map[1].dispY);
+            UI.Tap(m, map[1].dispX - 64, map[1].dispY);
             Assert.Same(map[1], UI.Get<ClassMap>(m, "selectMap"));
             UI.Get<MenuItem>(m, "menuItemView").PerformClick();
             return true;

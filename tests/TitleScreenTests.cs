@@ -98,12 +98,13 @@ public class TitleScreenTests
     [Fact]
     public void HelpAndOptionOpenTheirWindowsAndOptionSavesTheWallPictures()
     {
-        string before = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
+        string before = null;
         string picture = ClassTool.GetFullPath("data\\tx_no.bmp");
         try
         {
             using (Form3 f = Start())
             {
+                before = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
                 string help = null;
                 UI.Drive(() => Click(f, "buttonHelp"), delegate
                 {
@@ -128,7 +129,7 @@ public class TitleScreenTests
                 Assert.Equal(picture, InitialData.LoadInitialData().leftFile);
             }
         }
-        finally { File.WriteAllText(ClassTool.GetFullPath("data\\user.xml"), before); }
+        finally { if (before != null) File.WriteAllText(ClassTool.GetFullPath("data\\user.xml"), before); }
     }
 
     [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -90,10 +92,23 @@ static class UI
         };
     }
 
+    /// <summary>A pen tap at the point where the gallery drew a marker (its hit box is centred there).</summary>
+    public static void Tap(Form gallery, int x, int y)
+    {
+        Call(gallery, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+        Call(gallery, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+    }
+
     public static void WriteEntry(string date, string title, string body)
     {
         Directory.CreateDirectory(Diary + "/text");
         File.WriteAllText(Diary + "/text/" + date + ".txt", title + "\r\n\r\n" + body + "\r\n", SJis);
+    }
+
+    public static void WritePhoto(string date, int width, int height)
+    {
+        Directory.CreateDirectory(Diary + "/image");
+        using (Bitmap photo = new Bitmap(width, height)) photo.Save(Diary + "/image/" + date + ".jpg", ImageFormat.Jpeg);
     }
 
     public static string[] ReadEntry(string date)
