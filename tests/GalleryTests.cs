@@ -19,6 +19,11 @@ public class GalleryTests
         return Application.OpenForms.OfType<Meshes.Meshes>().FirstOrDefault(m => m.Created && UI.Get<ClassMap[]>(m, "map") != null);
     }
 
+    static float Heading(Meshes.Meshes gallery)
+    {
+        return UI.Get<float>(UI.Get<Array>(gallery, "pl").GetValue(0), "R");
+    }
+
     static Bitmap Photo(ClassMap slot)
     {
         return UI.Get<Bitmap>(UI.Get<object>(slot, "meshObjTextures"), "Picture");
@@ -34,6 +39,7 @@ public class GalleryTests
         Meshes.Meshes m = null;
         ClassMap[] map = null;
         DateTime closed = DateTime.MaxValue;
+        float heading = 0;
         try
         {
             using (Form3 f = Start())
@@ -89,6 +95,16 @@ public class GalleryTests
                         UI.Tap(m, wall[1].dispX - 64, wall[1].dispY);
                         Assert.Equal(1, UI.Get<int>(m, "page"));
                         Assert.Equal(Day(25), map[0].Date);
+                        // A mouse passing over with no button down is no pen: the view stays.
+                        UI.Call(m, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0));
+                        heading = Heading(m);
+                        closed = DateTime.Now;
+                        return true;
+                    },
+                    delegate
+                    {
+                        if (DateTime.Now < closed.AddSeconds(1)) return false;
+                        Assert.Equal(heading, Heading(m));
                         UI.Get<MenuItem>(m, "menuItemClose").PerformClick();
                         return true;
                     });
