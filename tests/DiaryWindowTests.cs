@@ -13,7 +13,6 @@ public class DiaryWindowTests
     static TextBox Body(Form1 f) { return UI.Get<TextBox>(f, "textContent"); }
     static DateTimePicker Picker(Form1 f) { return UI.Get<DateTimePicker>(f, "dateTimePicker"); }
     static List<string> Items(Form1 f) { return UI.Get<ListBox>(f, "listBox").Items.Cast<string>().ToList(); }
-    static void Click(Form1 f, string button) { UI.Get<Button>(f, button).PerformClick(); }
 
     [Fact]
     public void StartShowsTodaysEntryAndEveryEntryOldestFirst()
@@ -48,11 +47,11 @@ public class DiaryWindowTests
             Picker(f).Value = new DateTime(1999, 2, 1);
             Title(f).Text = "題名";
             Body(f).Text = "一行目\r\n二行目";
-            Click(f, "buttonRightLow");
+            UI.Click(f, "buttonRightLow");
             Assert.Equal(new[] { "題名", "", "一行目", "二行目" }, UI.ReadEntry("1999年02月01日"));
             Assert.Contains("1999年02月01日 題名", Items(f));
 
-            Click(f, "buttonLeftlow");
+            UI.Click(f, "buttonLeftlow");
             Assert.Equal("題名", Title(f).Text);
             Assert.Equal("一行目\r\n二行目", Body(f).Text.TrimEnd());
 
@@ -77,7 +76,7 @@ public class DiaryWindowTests
                 Picker(f).Value = new DateTime(1999, 2, 10);
                 Title(f).Text = "";
                 Body(f).Text = "";
-                Click(f, "buttonRightLow");
+                UI.Click(f, "buttonRightLow");
                 Assert.False(System.IO.File.Exists(UI.Diary + "/text/1999年02月10日.txt"));
                 Assert.DoesNotContain("1999年02月10日 消す", Items(f));
             }
@@ -98,16 +97,16 @@ public class DiaryWindowTests
                 f.Show();
                 Picker(f).Value = new DateTime(1999, 3, 5);
                 Assert.Equal("五", Title(f).Text);
-                Click(f, "buttonLeft");
+                UI.Click(f, "buttonLeft");
                 Assert.Equal(new DateTime(1999, 3, 1), Picker(f).Value.Date);
                 Assert.Equal("一", Title(f).Text);
-                Click(f, "buttonRight");
-                Click(f, "buttonRight");
+                UI.Click(f, "buttonRight");
+                UI.Click(f, "buttonRight");
                 Assert.Equal("九", Title(f).Text);
-                Click(f, "buttonLeftlow");
+                UI.Click(f, "buttonLeftlow");
                 Assert.Equal(new DateTime(1999, 3, 8), Picker(f).Value.Date);
                 Assert.Equal("", Title(f).Text);
-                Click(f, "buttonRightLow");
+                UI.Click(f, "buttonRightLow");
                 Assert.Equal("九", Title(f).Text);
                 ListBox list = UI.Get<ListBox>(f, "listBox");
                 list.SelectedIndex = list.Items.IndexOf("1999年03月01日 一");
@@ -131,7 +130,7 @@ public class DiaryWindowTests
                 PictureBox picture = UI.Get<PictureBox>(f, "picture");
                 Picker(f).Value = new DateTime(1999, 4, 1);
                 Assert.Equal(new Size(8, 6), picture.Image.Size);
-                Click(f, "buttonRightLow");
+                UI.Click(f, "buttonRightLow");
                 Assert.Null(picture.Image);
             }
         }

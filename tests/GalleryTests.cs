@@ -69,7 +69,7 @@ public class GalleryTests
                     },
                     delegate
                     {
-                        Form1 diary = Application.OpenForms.OfType<Form1>().FirstOrDefault(d => d.Visible);
+                        Form1 diary = UI.Shown<Form1>();
                         if (diary == null) return false;
                         Assert.Equal(UI.Get<ClassMap>(m, "selectMap").Title, UI.Get<TextBox>(diary, "textTitle").Text);
                         diary.Close();
@@ -80,7 +80,7 @@ public class GalleryTests
                     {
                         // The gallery goes on drawing; the entry does not open again.
                         if (DateTime.Now < closed.AddSeconds(1)) return false;
-                        Form1 again = Application.OpenForms.OfType<Form1>().FirstOrDefault(d => d.Visible);
+                        Form1 again = UI.Shown<Form1>();
                         if (again != null) { m.Created = false; again.Close(); }
                         Assert.Null(again);
                         return true;

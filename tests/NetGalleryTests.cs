@@ -116,7 +116,7 @@ public class NetGalleryTests : IDisposable
             return true;
         }, (m, map) =>
         {
-            FormNetView view = Application.OpenForms.OfType<FormNetView>().FirstOrDefault(v => v.Visible);
+            FormNetView view = UI.Shown<FormNetView>();
             if (view == null) return false;
             string html = File.ReadAllText(page, UI.SJis);
             foreach (string part in new[] { map[1].ImageFile, "2007年01月02日", "名前1", "夏の海", "本文1<br>二行目" }) Assert.Contains(part, html);

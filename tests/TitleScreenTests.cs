@@ -21,12 +21,6 @@ public class TitleScreenTests
         return f;
     }
 
-    static Form Open(Type type)
-    {
-        return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == type && f.Visible);
-    }
-
-    static void Click(Form f, string button) { UI.Get<Button>(f, button).PerformClick(); }
 
     [Fact]
     public void FirstStartMakesTheDiaryFolderSampleAndSettings()
@@ -60,7 +54,7 @@ public class TitleScreenTests
             using (Form3 f = Start())
             {
                 // Coming back to the title screen activates it; with no window manager here, that is raised by hand.
-                UI.Drive(() => Click(f, "buttonHelp"), () => { Form h = Open(typeof(FormHelp)); if (h != null) h.Close(); return h != null; });
+                UI.Drive(() => UI.Click(f, "buttonHelp"), () => { Form h = UI.Shown<FormHelp>(); if (h != null) h.Close(); return h != null; });
                 UI.Call(f, "OnActivated", EventArgs.Empty);
                 List<string> shown = UI.Get<ArrayList>(f, "a").Cast<string>().ToList();
                 Assert.Contains(today.ToString("MM/dd") + "    本日 今日の予定", shown);
@@ -80,9 +74,9 @@ public class TitleScreenTests
         {
             using (Form3 f = Start())
             {
-                UI.Drive(() => Click(f, "buttonInput"), delegate
+                UI.Drive(() => UI.Click(f, "buttonInput"), delegate
                 {
-                    Form1 diary = (Form1)Open(typeof(Form1));
+                    Form1 diary = UI.Shown<Form1>();
                     if (diary == null) return false;
                     Assert.Equal("共有", UI.Get<TextBox>(diary, "textTitle").Text);
                     UI.Get<TextBox>(diary, "textTitle").Text = "入力した";
@@ -106,9 +100,9 @@ public class TitleScreenTests
             {
                 before = File.ReadAllText(ClassTool.GetFullPath("data\\user.xml"));
                 string help = null;
-                UI.Drive(() => Click(f, "buttonHelp"), delegate
+                UI.Drive(() => UI.Click(f, "buttonHelp"), delegate
                 {
-                    Form h = Open(typeof(FormHelp));
+                    Form h = UI.Shown<FormHelp>();
                     if (h == null) return false;
                     help = UI.Get<TextBox>(h, "textHelp").Text;
                     h.Close();
@@ -116,9 +110,9 @@ public class TitleScreenTests
                 });
                 Assert.Contains("日記ギャラリー", help);
 
-                UI.Drive(() => Click(f, "buttonOption"), delegate
+                UI.Drive(() => UI.Click(f, "buttonOption"), delegate
                 {
-                    Form o = Open(typeof(FormOption));
+                    Form o = UI.Shown<FormOption>();
                     if (o == null) return false;
                     Assert.Equal(InitialData.LoadInitialData().leftFile, UI.Get<TextBox>(o, "textLeft").Text);
                     UI.Get<TextBox>(o, "textLeft").Text = picture;

@@ -92,6 +92,14 @@ static class UI
         };
     }
 
+    /// <summary>The shown window of type T, or null.</summary>
+    public static T Shown<T>() where T : Form
+    {
+        return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<T>(Application.OpenForms), f => f.Visible);
+    }
+
+    public static void Click(Form f, string button) { Get<Button>(f, button).PerformClick(); }
+
     /// <summary>A pen tap at the point where the gallery drew a marker (its hit box is centred there).</summary>
     public static void Tap(Form gallery, int x, int y)
     {
