@@ -15,6 +15,7 @@ public class SyncTests
 
     static void Write(string file, string title, DateTime time)
     {
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
         File.WriteAllText(file, title + "\r\n\r\n本文\r\n", UI.SJis);
         File.SetLastWriteTime(file, time);
     }
