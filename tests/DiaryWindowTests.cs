@@ -121,7 +121,7 @@ public class DiaryWindowTests
     public void DaysPhotoShowsBesideTheEntry()
     {
         UI.WriteEntry("1999年04月01日", "写真", "a");
-        UI.WritePhoto("1999年04月01日", 8, 6);
+        UI.WritePhoto("1999年04月01日", 200, 150);
         try
         {
             using (Form1 f = new Form1())
@@ -129,7 +129,10 @@ public class DiaryWindowTests
                 f.Show();
                 PictureBox picture = UI.Get<PictureBox>(f, "picture");
                 Picker(f).Value = new DateTime(1999, 4, 1);
-                Assert.Equal(new Size(8, 6), picture.Image.Size);
+                Assert.Equal(new Size(200, 150), picture.Image.Size);
+                Color shown;
+                using (Bitmap screen = UI.OnScreen(picture, new Rectangle(48, 48, 1, 1))) shown = screen.GetPixel(0, 0);
+                Assert.True(shown.R > 200 && shown.G < 60 && shown.B < 60, shown.ToString());
                 UI.Click(f, "buttonRightLow");
                 Assert.Null(picture.Image);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -46,16 +47,17 @@ public class TitleScreenTests
     {
         DateTime today = DateTime.Today;
         string[] dates = new[] { today.AddDays(-1), today, today.AddDays(3) }.Select(d => d.ToString("yyyy年MM月dd日")).ToArray();
-        UI.WriteEntry(dates[0], "昨日の日記", "a");
         UI.WriteEntry(dates[1], "今日の予定", "b");
-        UI.WriteEntry(dates[2], "三日後の予定", "c");
         try
         {
             using (Form3 f = Start())
             {
-                // Coming back to the title screen activates it; with no window manager here, that is raised by hand.
+                // The first line and its title below it are drawn at the bottom left of the title picture.
+                using (Bitmap screen = UI.OnScreen(f, new Rectangle(16, 180, 100, 35)))
+                    Assert.Contains(Enumerable.Range(0, 100 * 35), i => screen.GetPixel(i % 100, i / 100).GetBrightness() < 0.5);
+                UI.WriteEntry(dates[0], "昨日の日記", "a");
+                UI.WriteEntry(dates[2], "三日後の予定", "c");
                 UI.Drive(() => UI.Click(f, "buttonHelp"), () => { Form h = UI.Shown<FormHelp>(); if (h != null) h.Close(); return h != null; });
-                UI.Call(f, "OnActivated", EventArgs.Empty);
                 List<string> shown = UI.Get<ArrayList>(f, "a").Cast<string>().ToList();
                 Assert.Contains(today.ToString("MM/dd") + "    本日 今日の予定", shown);
                 Assert.Contains(today.AddDays(3).ToString("MM/dd") + "   3日後 三日後の予定", shown);

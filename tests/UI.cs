@@ -116,7 +116,20 @@ static class UI
     public static void WritePhoto(string date, int width, int height)
     {
         Directory.CreateDirectory(Diary + "/image");
-        using (Bitmap photo = new Bitmap(width, height)) photo.Save(Diary + "/image/" + date + ".jpg", ImageFormat.Jpeg);
+        using (Bitmap photo = new Bitmap(width, height))
+        {
+            using (Graphics g = Graphics.FromImage(photo)) g.Clear(Color.Red);
+            photo.Save(Diary + "/image/" + date + ".jpg", ImageFormat.Jpeg);
+        }
+    }
+
+    /// <summary>What the screen shows of a rectangle of a control, once its window has painted.</summary>
+    public static Bitmap OnScreen(Control c, Rectangle r)
+    {
+        for (int i = 0; i < 50; i++) { Application.DoEvents(); Thread.Sleep(10); }
+        Bitmap b = new Bitmap(r.Width, r.Height);
+        using (Graphics g = Graphics.FromImage(b)) g.CopyFromScreen(c.PointToScreen(r.Location), Point.Empty, r.Size);
+        return b;
     }
 
     public static string[] ReadEntry(string date)

@@ -146,7 +146,10 @@ namespace DiaryGaller
             }
             // GDI+ opens the file itself, so the path takes this system's separator.
             Bitmap bmp = new System.Drawing.Bitmap(jpgUrl.Replace('\\', Path.DirectorySeparatorChar));
-            picture.Image = bmp;
+            // libgdiplus paints a 24-bit photo in a box it fills only from a 32-bit copy; the copy
+            // also lets the file go at once.
+            picture.Image = new Bitmap(bmp);
+            bmp.Dispose();
         }
 
         private string jpgUrl

@@ -169,6 +169,7 @@ namespace Meshes
 					meshForm.Focus();
 				}
 				viewFlag=false;
+				OnActivated(EventArgs.Empty);
 			}catch(Exception ex){
 				viewFlag=false;
 				MessageBox.Show("ギャラリーの表示でエラーが発生しました:"+ex.Message);
@@ -179,6 +180,8 @@ namespace Meshes
 		private void buttonInput_Click(object sender, System.EventArgs e)
 		{
 			form1.ShowDialog();
+			// Mono raises no Activated when one of this window's windows closes; the list is drawn here.
+			OnActivated(EventArgs.Empty);
 		}
 
 		private void buttonNet_Click(object sender, System.EventArgs e)
@@ -209,7 +212,9 @@ namespace Meshes
 					InitialData.SaveInitialData(idata);
 				}
 				Bitmap backimage=new Bitmap(ClassTool.GetFullPath("data\\ti.jpg"));
-				pictureBox.Image=backimage;
+				// libgdiplus paints a 24-bit picture in a box it fills only from a 32-bit copy.
+				pictureBox.Image=new Bitmap(backimage);
+				backimage.Dispose();
 			}catch(Exception ex){
 				MessageBox.Show("初期起動でエラーが発生しました:"+ex.Message);
 			}
@@ -227,6 +232,7 @@ namespace Meshes
 			FormHelp helpForm=new FormHelp();
 			Cursor.Current = Cursors.Default;
 			helpForm.ShowDialog();
+			OnActivated(EventArgs.Empty);
 		}
 
 		private void menuClose_Click(object sender, System.EventArgs e)
@@ -241,6 +247,7 @@ namespace Meshes
 			FormOption optionForm=new FormOption();
 			Cursor.Current = Cursors.Default;
 			optionForm.ShowDialog();
+			OnActivated(EventArgs.Empty);
 		}
 
 		private void Form3_Activated(object sender, System.EventArgs e)
@@ -284,7 +291,8 @@ namespace Meshes
 
 			Bitmap backimage=new Bitmap(ClassTool.GetFullPath("data\\ti.jpg"));
 			pictureBox.Image.Dispose();
-			pictureBox.Image=backimage;
+			pictureBox.Image=new Bitmap(backimage);
+			backimage.Dispose();
 
 			Graphics g = Graphics.FromImage(this.pictureBox.Image);
 			Font drawFont = null;
@@ -321,6 +329,8 @@ namespace Meshes
 			Cursor.Current = Cursors.WaitCursor;
 			form1=new Form1();
 			Cursor.Current = Cursors.Default;
+			// The window may have been activated before the diary window existed.
+			OnActivated(EventArgs.Empty);
 			buttonInput.Focus();
 		}
 
