@@ -77,6 +77,25 @@ public class SyncTests
     }
 
     [Fact]
+    public void SyncWithAnEmptyPhoneSendsThePcEntries()
+    {
+        Directory.CreateDirectory(PhoneDiary + "/text");
+        Write(UI.Diary + "/text/" + Days[3] + ".txt", "PCだけ", DateTime.Now);
+        Environment.SetEnvironmentVariable("RAPI_PHONE_DIR", Phone);
+        try
+        {
+            Assert.Equal("シンクロ完了しました。", Sync().Last());
+            Assert.Equal("PCだけ", File.ReadAllLines(PhoneDiary + "/text/" + Days[3] + ".txt", UI.SJis)[0]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("RAPI_PHONE_DIR", null);
+            Directory.Delete(Phone, true);
+            UI.Remove(Days[3]);
+        }
+    }
+
+    [Fact]
     public void SyncWithNoPhoneSaysSoAndChangesNothing()
     {
         Write(UI.Diary + "/text/" + Days[3] + ".txt", "PCだけ", DateTime.Now);

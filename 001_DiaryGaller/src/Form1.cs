@@ -46,6 +46,8 @@ namespace DiaryGaller
         public static extern int CeFindNextFile(
             int handle, ref CE_FIND_DATA lpFindFileData
         );
+        [DllImport("rapi.dll")]
+        public static extern int CeFindClose(int hFindFile);
 
 
         /// <summary>
@@ -201,6 +203,7 @@ namespace DiaryGaller
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                return;
             }
             try
             {
@@ -219,6 +222,8 @@ namespace DiaryGaller
                     "/My Documents/MyDiary/text/*",
                     ref lpFindFileData
                 );
+                // An empty or missing folder gives the invalid handle -1 and no file.
+                if (handle != -1)
                 do
                 {
                     // FILETIME splits the 64-bit tick count into two 32-bit halves; the low half
@@ -243,6 +248,7 @@ namespace DiaryGaller
                         fileTime[lpFindFileData.Name.Substring(0, lpFindFileData.Name.Length - 4)] = null;
                     }
                 } while ((CeFindNextFile(handle, ref lpFindFileData) != 0));
+                CeFindClose(handle);
                 // Entries still holding a time are missing on the device or newer on the PC, so
                 // the PC copy overwrites the device copy.
                 foreach (DictionaryEntry entry in fileTime)
@@ -259,11 +265,13 @@ namespace DiaryGaller
                     ref lpFindFileData
                 );
                 // Images go one way only: every device image overwrites the PC copy.
+                if (handle != -1)
                 do
                 {
                     CeToPcCopyFile("/My Documents/MyDiary/image/" + lpFindFileData.Name,
                         dataDir + "/image/" + lpFindFileData.Name);
                 } while ((CeFindNextFile(handle, ref lpFindFileData) != 0));
+                CeFindClose(handle);
                 CeRapiUninit();
                 // Files may have changed on disk, so the shown entry and the list are rebuilt.
                 LoadFile();
@@ -272,6 +280,7 @@ namespace DiaryGaller
             }
             catch (Exception ex)
             {
+                CeRapiUninit();
                 MessageBox.Show("シンクロに失敗しました\n"+ex.Message, "シンクロ");
             }
         }
@@ -297,12 +306,14 @@ namespace DiaryGaller
                 MessageBox.Show("取得できないファイルがありました\n" + ce);
                 return;
             }
-            // FileMode.Create replaces any existing PC file.
-            FileStream stream = new FileStream(pc, FileMode.Create);
-            // The encoding only affects string writes; byte arrays are written unchanged.
-            BinaryWriter fsw = new BinaryWriter(stream, System.Text.Encoding.Unicode);
+            FileStream stream = null;
+            BinaryWriter fsw = null;
             try
             {
+                // FileMode.Create replaces any existing PC file.
+                stream = new FileStream(pc, FileMode.Create);
+                // The encoding only affects string writes; byte arrays are written unchanged.
+                fsw = new BinaryWriter(stream, System.Text.Encoding.Unicode);
                 do
                 {
                     CeReadFile(hFile, buf, 10000, out nBytesRead, 0);
@@ -313,9 +324,9 @@ namespace DiaryGaller
             finally
             {
                 if (fsw != null) ((IDisposable)fsw).Dispose();
+                CeCloseHandle(hFile);
             }
             stream.Close();
-            CeCloseHandle(hFile);
         }
 
         private void PcToCeCopyFile(string pc, string ce)
@@ -340,23 +351,25 @@ namespace DiaryGaller
             }
             buf = new byte[10000];
 
-            FileStream stream = new FileStream(pc, FileMode.Open);
-            BinaryReader fsr = new BinaryReader(stream, System.Text.Encoding.Unicode);
+            FileStream stream = null;
+            BinaryReader fsr = null;
             try
             {
+                stream = new FileStream(pc, FileMode.Open);
+                fsr = new BinaryReader(stream, System.Text.Encoding.Unicode);
                 do
                 {
                     nBytes = fsr.Read(buf, 0, 10000);
-                    CeWriteFile(hFile, buf, nBytes, out nBytesRead, 1);
+                    CeWriteFile(hFile, buf, nBytes, out nBytesRead, 0);
                 } while (nBytesRead != 0);
                 fsr.Close();
             }
             finally
             {
                 if (fsr != null) ((IDisposable)fsr).Dispose();
+                CeCloseHandle(hFile);
             }
             stream.Close();
-            CeCloseHandle(hFile);
         }
         private void Form1_Load(object sender, EventArgs e)
         {

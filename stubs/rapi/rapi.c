@@ -158,6 +158,14 @@ int CeFindNextFile(int handle, unsigned char *data)
     return next_file(&searches[handle], data);
 }
 
+int CeFindClose(int handle)
+{
+    if (handle < 0 || handle >= 64) return 0;
+    if (searches[handle].dir != NULL) closedir(searches[handle].dir);
+    searches[handle].dir = NULL;
+    return 1;
+}
+
 int CeCreateFile(const uint16_t *name, uint32_t access, int32_t share, int32_t security,
                  int32_t disposition, int32_t flags, int32_t template_file)
 {
