@@ -35,7 +35,7 @@ public class NetGalleryTests : IDisposable
             MemoryStream jpeg = new MemoryStream();
             using (Bitmap photo = new Bitmap(4 + i, 3)) photo.Save(jpeg, ImageFormat.Jpeg);
             photos.Add(jpeg.ToArray());
-            lines.Add("net" + i + "<>x<>名前" + i + "<>" + Convert.ToBase64String(photos[i]) + "<>" + Titles[i] + "<>本文" + i + "<br>二行目<>2007年01月0" + (i + 1) + "日");
+            lines.Add("net" + i + "<>x<>名前" + i + "<>" + Convert.ToBase64String(photos[i]) + "<>" + Titles[i] + "<>本文" + i + "<br>雨&風<>2007年01月0" + (i + 1) + "日");
         }
         lines.Insert(2, "短い<>行");
         log = string.Join("\n", lines) + "\n";
@@ -84,7 +84,7 @@ public class NetGalleryTests : IDisposable
         Assert.Equal("", map[3].Date);
         Assert.Equal("2007年01月02日", map[1].Date);
         Assert.Equal("名前1", map[1].Name);
-        Assert.Equal("本文1<br>二行目", map[1].Content);
+        Assert.Equal("本文1<br>雨&風", map[1].Content);
         Assert.Equal(@"\My Documents\MyDiary\netimage\net1.jpg", map[1].ImageFile);
         return true;
     }
@@ -119,7 +119,7 @@ public class NetGalleryTests : IDisposable
             FormNetView view = UI.Shown<FormNetView>();
             if (view == null) return false;
             string html = File.ReadAllText(page, UI.SJis);
-            foreach (string part in new[] { map[1].ImageFile, "2007年01月02日", "名前1", "夏の海", "本文1<br>二行目" }) Assert.Contains(part, html);
+            foreach (string part in new[] { map[1].ImageFile, "2007年01月02日", "名前1", "夏の海", "本文1<br>雨&amp;風" }) Assert.Contains(part, html);
             UI.Get<MenuItem>(view, "menuRight").PerformClick();
             Assert.Contains("秋の山", File.ReadAllText(page, UI.SJis));
             UI.Get<MenuItem>(view, "menuRight").PerformClick();

@@ -90,6 +90,7 @@ namespace Meshes {
 				Geometry.ComputeBoundingBox( stream, meshObj.NumberVertices,desc.VertexFormat, 
 				  ref meshBoundingBoxMinValues, ref meshBoundingBoxMaxValues );
 				meshObj.VertexBuffer.Unlock(); // always unlock...
+				meshObj.Dispose();
 
 				//Createの場合
 				meshObj = MeshLoader.LoadMesh(device, 
@@ -97,8 +98,7 @@ namespace Meshes {
 					GetManifestResourceStream(fileName), 
 					MeshFlags.Managed|MeshFlags.Use32Bit, 
 					out meshObjMaterials, out TextuteFileName);
-				// One texture slot per material; Render skips slots left null, so untextured
-				// subsets are never drawn.
+				// One texture slot per material; a slot left null draws its subset untextured.
 				meshObjTextures = new Texture[meshObjMaterials.Length];
 				for (int i = 0; i < meshObjMaterials.Length; i++)
 				{
@@ -154,10 +154,9 @@ namespace Meshes {
 			Matrix proj = device.Transform.Projection;
 			Matrix view = device.Transform.View;
 			Viewport vp = new Viewport();
-			// This second test assumes a fixed 480x480 viewport at the origin instead of the
-			// device viewport.
-			vp.Width = 480;
-			vp.Height = 480;
+			// This second test takes the device viewport's size, at the origin.
+			vp.Width = device.Viewport.Width;
+			vp.Height = device.Viewport.Height;
 			vp.X = 0; vp.Y = 0; vp.MaxZ = 1.0f; vp.MinZ = 0.0f;
 
 			Vector3 tsuNear2 = Vector3.Unproject(new Vector3((float)x,(float)y, vp.MinZ),
@@ -205,12 +204,9 @@ namespace Meshes {
 			//それぞれのテクスチャとマテリアルで描画
 			for (int i = 0; i < meshObjMaterials.Length; i++)
 			{
-				if (meshObjTextures[i] != null)
-				{
-					device.Material = meshObjMaterials[i];
-					device.SetTexture(0, meshObjTextures[i]);
-					meshObj.DrawSubset(i);
-				}
+				device.Material = meshObjMaterials[i];
+				device.SetTexture(0, meshObjTextures[i]);
+				meshObj.DrawSubset(i);
 			}
 		}
 	}

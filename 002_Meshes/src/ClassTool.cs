@@ -55,10 +55,11 @@ namespace Meshes
         public static string ReadIni(string inType)
         {
             string resData = "";
+            XmlTextReader r = null;
             try
             {
                 //テキストファイルを開きます
-                XmlTextReader r = new XmlTextReader(GetFullPath("data\\user.xml"));
+                r = new XmlTextReader(GetFullPath("data\\user.xml"));
 
                 //最初の要素を取得するために要素の最初のノードへスキップします
                 r.ReadStartElement(inType);
@@ -74,6 +75,10 @@ namespace Meshes
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (r != null) r.Close();
             }
             return resData;
         }

@@ -150,11 +150,13 @@ namespace Meshes
 				meshForm = new Meshes();
 				if (!meshForm.InitializeGraphics(netFlag)) // Initialize Direct3D
 				{
+					Cursor.Current = Cursors.Default;
 					MessageBox.Show("Direct3Dの初期化に失敗しました","ギャラリー");
 					viewFlag=false;
 					return;
 				}
 			}catch(Exception ex){
+				Cursor.Current = Cursors.Default;
 				MessageBox.Show("ギャラリーの初期化でエラーが発生しました:"+ex.Message);
 				viewFlag=false;
 				return;
@@ -264,6 +266,8 @@ namespace Meshes
 			string	selectName=(DateTime.Now).ToString("yyyy年MM月dd日")+".txt";
 			DirectoryInfo	dirInfo=new DirectoryInfo("\\My Documents\\MyDiary\\text");
 			FileInfo[]		files=dirInfo.GetFiles();
+			// The names (yyyy年MM月dd日) carry the year, so the list follows them, not its MM/dd text.
+			Array.Sort(files, delegate(FileInfo f1, FileInfo f2) { return f1.Name.CompareTo(f2.Name); });
 			foreach(System.IO.FileInfo file in files){
 				if (file.Name.CompareTo(selectName)>=0){
 					string	itiName;
@@ -287,7 +291,6 @@ namespace Meshes
 				}
 			}
 		
-			a.Sort();
 
 			Bitmap backimage=new Bitmap(ClassTool.GetFullPath("data\\ti.jpg"));
 			pictureBox.Image.Dispose();
@@ -309,6 +312,8 @@ namespace Meshes
 			}
 			pictureBox.Invalidate();
 			g.Dispose();
+			drawFont.Dispose();
+			drawBrush.Dispose();
 
 		}
 

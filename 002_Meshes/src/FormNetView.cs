@@ -129,7 +129,8 @@ namespace Meshes {
 			sw.WriteLine("<TR><TD COLSPAN=2>");
 			sw.WriteLine("<img src='line.png'>");
 			sw.WriteLine("<TR><TD COLSPAN=2>");
-			sw.WriteLine(selectMap.Content);
+			// The body is text with <br> between lines; only those breaks stay markup.
+			sw.WriteLine(HtmlEncode(selectMap.Content).Replace("&lt;br&gt;","<br>"));
 			sw.WriteLine("</TABLE>");
 		
 			sw.WriteLine("</html>");

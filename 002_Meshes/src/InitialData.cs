@@ -36,9 +36,10 @@ namespace Meshes {
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(InitialData));
-                TextReader reader = new StreamReader( ClassTool.GetFullPath("data\\user.xml") );
-                initial = (InitialData)serializer.Deserialize(reader);
-                reader.Close();
+                using (TextReader reader = new StreamReader( ClassTool.GetFullPath("data\\user.xml") ))
+                {
+                    initial = (InitialData)serializer.Deserialize(reader);
+                }
             }
             catch (Exception)
             {

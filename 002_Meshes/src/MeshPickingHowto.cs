@@ -47,6 +47,7 @@ namespace Meshes
 		private void OnDeviceReset(object sender, EventArgs e)
 		{
 			// Create meshes and set camera parameters
+			if (meshes != null) foreach (Mesh m in meshes) m.Dispose();
 			meshes = new Mesh[numberOfMeshes];
 			meshLocations = new Vector3[numberOfMeshes];
 			meshBoundingBoxMinValues = new Vector3[numberOfMeshes];

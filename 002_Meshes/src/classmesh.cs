@@ -174,6 +174,10 @@ public class ClassWall
         mdl.Size = Size;
         mdl.Rotate = Rotate;
         mdl.Point = Point;
+        if (meshObjTextures != null)
+        {
+            mdl.meshObjTextures[0] = meshObjTextures;
+        }
         mdl.Render();
     }
     public float X

@@ -263,6 +263,8 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
         }
 
         public void DrawSubset(int attribute) { }
+
+        public void Dispose() { }
     }
 
     public static class MeshLoader
