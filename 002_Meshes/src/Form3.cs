@@ -291,7 +291,6 @@ namespace Meshes
 				}
 			}
 		
-
 			Bitmap backimage=new Bitmap(ClassTool.GetFullPath("data\\ti.jpg"));
 			pictureBox.Image.Dispose();
 			pictureBox.Image=new Bitmap(backimage);
