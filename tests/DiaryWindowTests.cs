@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using DiaryGaller;
 using Xunit;
 
-/// <summary>Jobs 1 to 5 and 7: the diary window, started as DiaryGaller.Program starts it.</summary>
+/// <summary>The diary window, started as DiaryGaller.Program starts it.</summary>
 public class DiaryWindowTests
 {
     static TextBox Title(Form1 f) { return UI.Get<TextBox>(f, "textTitle"); }

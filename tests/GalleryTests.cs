@@ -9,7 +9,7 @@ using Meshes;
 using Microsoft.WindowsCE.Forms;
 using Xunit;
 
-/// <summary>Job 11: the diary gallery, from the title screen's 日記ギャラリー.</summary>
+/// <summary>The diary gallery, from the title screen's 日記ギャラリー.</summary>
 public class GalleryTests
 {
     static string Day(int i) { return "2090年01月" + i.ToString("00") + "日"; }

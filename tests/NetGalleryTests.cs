@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using Meshes;
 using Xunit;
 
-/// <summary>Job 12: the net gallery, fetching from the stand-in diary server through a proxy setting.</summary>
+/// <summary>The net gallery, fetching from the stand-in diary server through a proxy setting.</summary>
 public class NetGalleryTests : IDisposable
 {
     static readonly string[] Titles = { "春の日", "夏の海", "秋の山" };

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using DiaryGaller;
 using Xunit;
 
-/// <summary>Job 6: シンクロ with a phone, through the stand-in for rapi.dll (a folder named by RAPI_PHONE_DIR).</summary>
+/// <summary>シンクロ with a phone, through the stand-in for rapi.dll (a folder named by RAPI_PHONE_DIR).</summary>
 public class SyncTests
 {
     static readonly string Phone = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));

@@ -9,7 +9,7 @@ using DiaryGaller;
 using Meshes;
 using Xunit;
 
-/// <summary>Jobs 8, 9, 10, 13, 14 and 15: the title screen, started as Form3.Main starts it.</summary>
+/// <summary>The title screen, started as Form3.Main starts it.</summary>
 public class TitleScreenTests
 {
     /// <summary>Shows the title screen and waits for its timer to make the diary window.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the phone's Microsoft.WindowsMobile.DirectX.Direct3D: a plain renderer for part 2.
+// Stand-in for the phone's Microsoft.WindowsMobile.DirectX.Direct3D: a plain renderer for Meshes.
 // The device draws into a picture the size of its window and Present puts that on the window;
 // sprites and text are drawn with System.Drawing, meshes are not drawn. What the program reads
 // back (viewport, transforms, bounding boxes, ray tests, decoded textures) is computed for real.

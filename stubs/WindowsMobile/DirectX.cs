@@ -1,4 +1,4 @@
-// Stand-in for the phone's Microsoft.WindowsMobile.DirectX: the vector and matrix math that part 2
+// Stand-in for the phone's Microsoft.WindowsMobile.DirectX: the vector and matrix math that Meshes
 // uses, with Direct3D's row-vector conventions (v * world * view * projection), done by System.Numerics.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the phone's Microsoft.WindowsCE.Forms: only the screen orientation that part 2 reads.
+// Stand-in for the phone's Microsoft.WindowsCE.Forms: only the screen orientation that Meshes reads.
 // It keeps the orientation itself (there is no screen to turn); it starts upright, at Angle0.
 using System.Windows.Forms;
 
