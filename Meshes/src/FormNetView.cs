@@ -150,7 +150,7 @@ namespace Meshes {
 		private void menuRight_Click(object sender, EventArgs e){
 			int m;
 			ClassMap m2=null;
-			for(m=19;m>=0;m--){
+			for(m=(int)MaxMap.Count-1;m>=0;m--){
 				if (map[m].Equals(selectMap)){
 					break;
 				}
@@ -167,7 +167,7 @@ namespace Meshes {
 		private void menuLeft_Click(object sender, EventArgs e){
 			int m;
 			ClassMap m2=null;
-			for(m=0;m<20;m++){
+			for(m=0;m<(int)MaxMap.Count;m++){
 				if (map[m].Equals(selectMap)){
 					break;
 				}

@@ -19,9 +19,10 @@ namespace Meshes
 		private const string dataDir="\\My Documents\\MyDiary";
 		private const int objCount=2;
 		/// <summary>
-		/// Degrees-to-radians factor (pi/180), used by AddX and AddY, which take angles in degrees.
+		/// Degrees-to-radians factor (pi/180 at float precision), used by AddX and AddY, which take
+		/// angles in degrees.
 		/// </summary>
-		private const double rad=0.01745329238474369;
+		private const double rad=(float)(Math.PI/180);
 		private const int fontSize1=15;
 		private System.Windows.Forms.MainMenu mainMenu;
 		private System.Windows.Forms.MenuItem menuItemView;
@@ -138,9 +139,9 @@ namespace Meshes
 			dev.RenderState.Ambient = Color.White;
 			dev.RenderState.TexturePerspective = true;
 
-			kitai=new ClassMdl[2];
-			wall=new ClassWall[2];
-			for(i=0;i<2;i++){
+			kitai=new ClassMdl[objCount];
+			wall=new ClassWall[objCount];
+			for(i=0;i<objCount;i++){
 				kitai[i] = new ClassMdl(device);
 				kitai[i].LoadMdl("Meshes.Content.obj2.md3dm", dev);
 				if(i==0){
@@ -176,9 +177,9 @@ namespace Meshes
 			}
 			mdl[0].dispPoint.Y=(float)0;
 			mdl[1].dispPoint.Y=(float)-3;
-			map=new ClassMap[20];
+			map=new ClassMap[(int)MaxMap.Count];
 			w=0;
-			for(;w<20;w++){
+			for(;w<(int)MaxMap.Count;w++){
 				map[w]=new ClassMap();
 				map[w].SetMdl(mdl[1]);
 				map[w].Size=(float)1.3;
@@ -413,7 +414,7 @@ namespace Meshes
 						}
 						i++;
 						// map holds 20 slots, so loading stops after the twentieth valid record.
-						if(i>=20){
+						if(i>=(int)MaxMap.Count){
 							break;
 						}
 					}
