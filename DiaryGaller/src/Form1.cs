@@ -323,7 +323,7 @@ namespace DiaryGaller
             }
             finally
             {
-                if (fsw != null) ((IDisposable)fsw).Dispose();
+                if (fsw != null) fsw.Dispose();
                 CeCloseHandle(hFile);
             }
             stream.Close();
@@ -366,7 +366,7 @@ namespace DiaryGaller
             }
             finally
             {
-                if (fsr != null) ((IDisposable)fsr).Dispose();
+                if (fsr != null) fsr.Dispose();
                 CeCloseHandle(hFile);
             }
             stream.Close();

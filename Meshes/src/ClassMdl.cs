@@ -133,8 +133,8 @@ namespace Meshes {
 		{
 
 			//タッチした座標から視線ベクトルを求める
-			Vector3 tsuNear = new Vector3((float)x, (float)y, 0.0f);
-			Vector3 tsuFar = new Vector3((float)x, (float)y, 1.0f);
+			Vector3 tsuNear = new Vector3(x, y, 0.0f);
+			Vector3 tsuFar = new Vector3(x, y, 1.0f);
 			// Unprojecting depths 0 and 1 with the model's translation gives the touch ray in
 			// model space, matching the box corners.
 			tsuNear.Unproject(device.Viewport, device.Transform.Projection, 
@@ -159,10 +159,10 @@ namespace Meshes {
 			vp.Height = device.Viewport.Height;
 			vp.X = 0; vp.Y = 0; vp.MaxZ = 1.0f; vp.MinZ = 0.0f;
 
-			Vector3 tsuNear2 = Vector3.Unproject(new Vector3((float)x,(float)y, vp.MinZ),
+			Vector3 tsuNear2 = Vector3.Unproject(new Vector3(x,y, vp.MinZ),
 				vp , proj, view, Matrix.Translation(Point));
 
-			Vector3 tsuFar2 = Vector3.Unproject(new Vector3((float)x, (float)y, vp.MaxZ),
+			Vector3 tsuFar2 = Vector3.Unproject(new Vector3(x, y, vp.MaxZ),
 				vp, proj, view, Matrix.Translation(Point));
 
 			Vector3 tsuDir = Vector3.Normalize(tsuFar2 - tsuNear2);

@@ -70,7 +70,7 @@ namespace Meshes
 				meshes[i].VertexBuffer.Unlock();
 			} 
 
-			float aspectRatio = (float)ClientSize.Width / (float)ClientSize.Height;
+			float aspectRatio = (float)ClientSize.Width / ClientSize.Height;
 			device.Transform.Projection = Matrix.PerspectiveFovRH((float)Math.PI / 4.0f, aspectRatio,
 																0.001f, 40.0f);
 			device.Transform.View = Matrix.LookAtRH(new Vector3(0f,2f,-7f), new Vector3(0f,0f,0f),

@@ -40,7 +40,7 @@ namespace Meshes
 		/// Paired with AddX so that a heading of 0 points toward negative z.
 		/// </summary>
 		public float AddY(float input){
-			return (float)(-1) * (float)System.Math.Cos(input * rad);
+			return -(float)System.Math.Cos(input * rad);
 		}
 		private Device device;
 		private PresentParameters presentParams = new PresentParameters();
@@ -105,13 +105,13 @@ namespace Meshes
 
 				font2=new Microsoft.WindowsMobile.DirectX.Direct3D.Font(device,fd);
 				textDrawerSprite=new Sprite(device);
-				arrowPoint=new Vector3(0,0,(float)-3);
+				arrowPoint=new Vector3(0,0,-3);
 
 				pl=new ClassPlayer[1];
 				pl[0]=new ClassPlayer();
 				pl[0].R=320;
-				pl[0].Point.X=(float)-15;
-				pl[0].Point.Z=(float)-15;
+				pl[0].Point.X=-15;
+				pl[0].Point.Z=-15;
 				Created=true;
 			}
 			catch(Exception e)
@@ -149,19 +149,19 @@ namespace Meshes
 				}else{
 					kitai[i].SetTexture(0, id.rightFile,device);
 				}
-				kitai[i].dispPoint.Y=(float)-4;
+				kitai[i].dispPoint.Y=-4;
 
 				wall[i]=new ClassWall();
 				wall[i].SetMdl(kitai[i]);
 				wall[i].Size=(float)2.9;
 				if(i==0){
-					wall[i].X=(float)21;
-					wall[i].Y=(float)5;
-					wall[i].Z=(float)py;
+					wall[i].X=21;
+					wall[i].Y=5;
+					wall[i].Z=py;
 				}else{
-					wall[i].X=(float)21;
-					wall[i].Y=(float)5;
-					wall[i].Z=(float)-1*py;
+					wall[i].X=21;
+					wall[i].Y=5;
+					wall[i].Z=-1*py;
 				}
 				wall[i].Rotate=i*180;
 			}
@@ -175,8 +175,8 @@ namespace Meshes
 				mdl[i] = new ClassMdl(device);
 				mdl[i].LoadMdl("Meshes.Content.obj"+(i+1).ToString()+".md3dm", dev);
 			}
-			mdl[0].dispPoint.Y=(float)0;
-			mdl[1].dispPoint.Y=(float)-3;
+			mdl[0].dispPoint.Y=0;
+			mdl[1].dispPoint.Y=-3;
 			map=new ClassMap[(int)MaxMap.Count];
 			w=0;
 			for(;w<(int)MaxMap.Count;w++){
@@ -207,9 +207,9 @@ namespace Meshes
 							map[w].Rotate=225;
 							break;
 					}
-					map[w].X=(float)(i*20-1*px);
-					map[w].Y=(float)0;
-					map[w].Z=(float)(j*20)-1*px;
+					map[w].X=i*20-1*px;
+					map[w].Y=0;
+					map[w].Z=j*20-1*px;
 					w++;
 				}
 			}
@@ -219,31 +219,31 @@ namespace Meshes
 			// MaxMap.X or Y overruns or underfills it.
 			for(i=0;i<(int)MaxMap.X;i++){
 				map[w].Rotate=180;
-				map[w].X=(float)(i*10-2*px);
-				map[w].Y=(float)5;
-				map[w].Z=(float)-1*py;
+				map[w].X=i*10-2*px;
+				map[w].Y=5;
+				map[w].Z=-1*py;
 				w++;
 			}
 			for(j=0;j<(int)MaxMap.Y;j++){
 				map[w].Rotate=270;
-				map[w].X=(float)-1*py;
-				map[w].Y=(float)5;
-				map[w].Z=(float)(j*10-2*px);
+				map[w].X=-1*py;
+				map[w].Y=5;
+				map[w].Z=j*10-2*px;
 				w++;
 			}
 
 			for(i=0;i<(int)MaxMap.X;i++){
 				map[w].Rotate=0;
-				map[w].X=(float)(i*10-2*px);
-				map[w].Y=(float)5;
+				map[w].X=i*10-2*px;
+				map[w].Y=5;
 				map[w].Z=py;
 				w++;
 			}
 			for(j=0;j<(int)MaxMap.Y;j++){
 				map[w].Rotate=90;
 				map[w].X=py;
-				map[w].Y=(float)5;
-				map[w].Z=(float)(j*10-2*px);
+				map[w].Y=5;
+				map[w].Z=j*10-2*px;
 				w++;
 			}
 
@@ -463,10 +463,10 @@ namespace Meshes
 				//描画準備
 				SetupMatrices();
 
-				gimen.Size=(float)33;
-				gimen.X=(float)0;
-				gimen.Y=(float)0;
-				gimen.Z=(float)0;
+				gimen.Size=33;
+				gimen.X=0;
+				gimen.Y=0;
+				gimen.Z=0;
 				gimen.Render();
 
 				int w,i;
