@@ -258,7 +258,7 @@ namespace Meshes
 				return;
 			}
 
-			string jdate,jname,tdate="",fname="";
+			string jname,tdate="",fname="";
 			a.Clear();
 			System.DateTime dt=new DateTime();
 

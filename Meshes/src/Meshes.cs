@@ -376,10 +376,9 @@ namespace Meshes
 			String[] st,st2;
 			int i;
 			String[] g;
-			String stData=data;
 			// Splitting on '\n' leaves a trailing '\r' on CRLF lines; the check below drops lines
 			// that are empty or only "\r".
-			st=stData.Split('\n');
+			st=data.Split('\n');
 			i=0;
 			foreach(String str in st){
 				if(str!="" && str!="\r"){
@@ -481,8 +480,6 @@ namespace Meshes
 				
 				textDrawerSprite.Begin(SpriteFlags.AlphaBlend|SpriteFlags.SortTexture);
 				Rectangle rectSize;
-				int width = this.ClientRectangle.Width;
-				int height = this.ClientRectangle.Height;
 				for(i=0;i<(int)MaxMap.Count;i++){
 					if(map[i].Date!=""){
 						// The marker of the selected entry is drawn only on every other frame,
