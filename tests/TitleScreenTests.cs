@@ -58,7 +58,7 @@ public class TitleScreenTests
                 UI.WriteEntry(dates[0], "昨日の日記", "a");
                 UI.WriteEntry(dates[2], "三日後の予定", "c");
                 UI.Drive(() => UI.Click(f, "buttonHelp"), () => { Form h = UI.Shown<FormHelp>(); if (h != null) h.Close(); return h != null; });
-                List<string> shown = UI.Get<ArrayList>(f, "a").Cast<string>().ToList();
+                List<string> shown = UI.Get<ArrayList>(f, "upcomingList").Cast<string>().ToList();
                 Assert.Contains(today.ToString("MM/dd") + "    本日 今日の予定", shown);
                 Assert.Contains(today.AddDays(3).ToString("MM/dd") + "   3日後 三日後の予定", shown);
                 Assert.DoesNotContain(shown, s => s.Contains("昨日の日記"));

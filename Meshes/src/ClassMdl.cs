@@ -76,8 +76,8 @@ namespace Meshes {
 		public void LoadMdl(string fileName, Device dev)
 		{
 			//マテリアルのマップ機能が正しく動作していないので
-			//TextuteFileNameでマテリアルを作る
-			string[] TextuteFileName = null;
+			//TextureFileNameでマテリアルを作る
+			string[] TextureFileName = null;
 
 			// The bounding box is measured on a 1x1x1 box before the real mesh replaces it, so hit
 			// tests use that unit box, not the loaded model's extent.
@@ -97,7 +97,7 @@ namespace Meshes {
 					System.Reflection.Assembly.GetExecutingAssembly().
 					GetManifestResourceStream(fileName), 
 					MeshFlags.Managed|MeshFlags.Use32Bit, 
-					out meshObjMaterials, out TextuteFileName);
+					out meshObjMaterials, out TextureFileName);
 				// One texture slot per material; a slot left null draws its subset untextured.
 				meshObjTextures = new Texture[meshObjMaterials.Length];
 				for (int i = 0; i < meshObjMaterials.Length; i++)
@@ -105,12 +105,12 @@ namespace Meshes {
 					//光の当たり具合を調整
 					meshObjMaterials[i].Ambient = meshObjMaterials[i].Diffuse;
 
-					if (TextuteFileName[i] != null)
+					if (TextureFileName[i] != null)
 					{
 						meshObjTextures[i] = 
 							TextureLoader.FromStream(dev, 
 							System.Reflection.Assembly.GetExecutingAssembly().
-							GetManifestResourceStream("Meshes.Content." + TextuteFileName[i]));
+							GetManifestResourceStream("Meshes.Content." + TextureFileName[i]));
 					}
 					else
 					{

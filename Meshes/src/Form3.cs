@@ -92,7 +92,7 @@ namespace Meshes
 
 		public static Form1 form1;
 		bool viewFlag=false;
-		ArrayList a=new ArrayList();
+		ArrayList upcomingList=new ArrayList();
 		private System.Windows.Forms.Timer timer;
 
 		private System.ComponentModel.IContainer components;
@@ -259,7 +259,7 @@ namespace Meshes
 			}
 
 			string jname,tdate="",fname="";
-			a.Clear();
+			upcomingList.Clear();
 			System.DateTime dt=new DateTime();
 
 			//今日をもとに表示したい、MMddの値のファイルがあれば操作する
@@ -286,7 +286,7 @@ namespace Meshes
 					}else{
 						tdate="   "+tmpDay+"日後";
 					}
-					a.Add(dt.ToString("MM/dd")+tdate+" "+jname);
+					upcomingList.Add(dt.ToString("MM/dd")+tdate+" "+jname);
 				
 				}
 			}
@@ -303,7 +303,7 @@ namespace Meshes
 			float	 x = 16.0F;
 			float	 y = 180.0F;
 			StringFormat drawFormat = new StringFormat();
-			foreach(string t in a){
+			foreach(string t in upcomingList){
 				g.DrawString(t.Substring(0,12),drawFont,drawBrush,x,y,drawFormat);
 				y=y+20;
 				g.DrawString(t.Substring(12),drawFont,drawBrush,x+20,y,drawFormat);

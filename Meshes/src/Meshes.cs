@@ -129,7 +129,7 @@ namespace Meshes
 		}
 		private void OnResetDevice(object sender, EventArgs e) 
 		{
-			String z;
+			String netDataFile;
 			int px=10;
 			float py=(float)30.8;
 			int i,j,w;
@@ -249,13 +249,13 @@ namespace Meshes
 
 			if(netFlag){
 				String str;
-				z="\\My Documents\\MyDiary\\data\\netdata.txt";
+				netDataFile="\\My Documents\\MyDiary\\data\\netdata.txt";
 				if(MessageBox.Show("サーバから最新日記を取得しますか？","ネットギャラリー",MessageBoxButtons.YesNo,
 					MessageBoxIcon.Question,MessageBoxDefaultButton.Button1)==DialogResult.Yes){
 					str=Download();
 					// The file is overwritten with the freshly fetched text so a later start that
 					// declines the download can reuse it.
-					StreamWriter sw=new StreamWriter(z,false,Encoding.GetEncoding("Shift-JIS"));
+					StreamWriter sw=new StreamWriter(netDataFile,false,Encoding.GetEncoding("Shift-JIS"));
 					sw.WriteLine(str);
 					sw.Close();
 					MessageBox.Show("日記を取得しました\nネットを使用しない場合、切断してください","ネットギャラリー",MessageBoxButtons.OK,
@@ -263,8 +263,8 @@ namespace Meshes
 				}else{
 					// Declining the download falls back to the last saved copy, or to an empty
 					// string, which NetDataLoad treats as nothing to load.
-					if(File.Exists(z)){
-						StreamReader sr=new StreamReader(z,Encoding.GetEncoding("Shift-JIS"));
+					if(File.Exists(netDataFile)){
+						StreamReader sr=new StreamReader(netDataFile,Encoding.GetEncoding("Shift-JIS"));
 						str=sr.ReadToEnd();
 						sr.Close();
 					}else{
